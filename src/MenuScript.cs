@@ -56,6 +56,14 @@ public class MenuScript : MonoBehaviour {
 		Network.useNat = false;
 	}
 
+	void Update () {
+		menuTime += Time.deltaTime;
+		if (Input.GetKeyDown (KeyCode.Escape)) {
+			inMenu = true;
+			menuTime = 0;
+		}
+	}
+
 	/// <summary>
 	/// Port 25000 must match the port used by ConnectClient, with up to 32 connections allowed.
 	/// </summary>
@@ -231,8 +239,7 @@ public class MenuScript : MonoBehaviour {
 	
 	void OnGUI()
 	{
-		// Nothing in this file sets inMenu, so the menus draw only after another script switches
-		// it on.
+		// Until ESCAPE opens the menu, only the flashing prompt is drawn.
 		if (!inMenu) {
 			// Alpha ping-pongs between 0 and 1 each second to make the prompt flash.
 			Color flash = new Color(1.0f,1.0f,1.0f,Mathf.PingPong(Time.time,1));
