@@ -17,7 +17,7 @@ public class MenuScript : MonoBehaviour {
 		EDITOR
 	};
 
-	private string PlayerName;
+	private string PlayerName = "";
 	private Color chatColour;
 
 
@@ -42,6 +42,9 @@ public class MenuScript : MonoBehaviour {
 		// The preview camera is forced into the middle of the screen: x 0.33 to 0.83, y 0.1 to 0.9
 		// of the viewport.
 		previewCam.rect = targetPreviewViewportRect;
+		// The outline is the same viewport in GUI pixels, whose y runs down from the top.
+		currentPreviewOutlineRect = new Rect(targetPreviewViewportRect.x * Screen.width, (1 - targetPreviewViewportRect.y - targetPreviewViewportRect.height) * Screen.height,
+			targetPreviewViewportRect.width * Screen.width, targetPreviewViewportRect.height * Screen.height);
 		
 		string temp = PlayerPrefs.GetString ("Player Name");
 		chatColour.r = PlayerPrefs.GetFloat ("ChatColourR");

@@ -9,7 +9,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-static class Play
+public static class Play
 {
 	static bool registered;
 	public static List<string> log = new List<string>();
@@ -60,12 +60,36 @@ static class Play
 	{
 		Rect r = Find(control, text);
 		GUI.Click(r.x + r.width / 2, r.y + r.height / 2);
-		Seconds(0.04f);
+		Seconds(0.1f);
 	}
 
 	public static void Key(string name)
 	{
 		Input.Press(name);
 		Seconds(0.02f);
+	}
+}
+
+static class Menu
+{
+	public static MapEditor Editor { get { return GameObject.FindWithTag("MapEditor").GetComponent<MapEditor>(); } }
+	public static LevelIO.Level Previewed { get { return LevelIO.LevelLoader.LevelFromString(Editor.GetCurrentLevelString()); } }
+
+	/// <summary>From the title: escape, then the menu button once it has slid in.</summary>
+	public static void Open(string button)
+	{
+		Play.Key("escape");
+		Play.Seconds(0.5f);
+		Play.Click("Button", button);
+	}
+
+	/// <summary>Hosts alone and begins the race; returns when scene 3 is up.</summary>
+	public static void Race()
+	{
+		Open("Host Game");
+		Play.Seconds(0.1f);
+		Play.Click("Button", "BEGIN");
+		Play.Seconds(0.1f);
+		Assert.Equal(3, Application.loadedLevel);
 	}
 }

@@ -178,6 +178,7 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
+		public static GameObject Find(string name) { return Engine.objects.FirstOrDefault(g => g.name == name && !g.destroyed); }
 		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.objects.Where(g => g.tag == tag && !g.destroyed).ToArray(); }
 	}
