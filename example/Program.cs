@@ -9,8 +9,10 @@ using UnityEngine;
 
 static class Program
 {
-	static int Main()
+	static int Main(string[] args)
 	{
+		// A second copy in the same folder can keep its own saved name and colour in another file.
+		if (args.Length > 0) PlayerPrefs.file = args[0];
 		Scenes.Register();
 		Engine.Start(0);
 		var clock = Stopwatch.StartNew();

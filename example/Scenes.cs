@@ -110,6 +110,7 @@ public static class Scenes
 		MenuScript menu = new GameObject("Menu").AddComponent<MenuScript>();
 		menu.previewCam = preview.camera;
 		menu.player = player;
+		menu.IPString = "";
 	}
 
 	// 3: the race, beside the track that GameEngine builds.

@@ -34,9 +34,12 @@ public class GameEngine : MonoBehaviour {
 	void Update () {
 		if (gameStarted) {
 			countdown -= Time.deltaTime;
-			if (countdown <= 0 && Network.isServer && !timingRace) {
-				for (int i = 0; i < players.Length; i++) {
-						players[i].UnFreezeDude();
+			if (countdown <= 0 && !timingRace) {
+				// Only the host frees the racers, but every copy runs its own race clock.
+				if (Network.isServer) {
+					for (int i = 0; i < players.Length; i++) {
+							players[i].UnFreezeDude();
+					}
 				}
 				timingRace = true;
 			}

@@ -143,6 +143,15 @@ public class PlayerScript : MonoBehaviour {
 		SaveSettings ();
 	}
 
+	[RPC]
+	private void UpdatePlayerInfo(float r, float g, float b, string newName, bool newReady, NetworkViewID engineID)
+	{
+		playerColour = new Color(r, g, b);
+		playerName = newName;
+		ready = newReady;
+		engine = NetworkView.Find(engineID).GetComponent<GameEngine>();
+	}
+
 	public void SaveSettings(){
 		if (networkView.isMine) {
 			PlayerPrefs.SetString ("Player Name", playerName);

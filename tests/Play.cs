@@ -63,6 +63,29 @@ public static class Play
 		Seconds(0.1f);
 	}
 
+	public static void Click(float x, float y)
+	{
+		GUI.Click(x, y);
+		Seconds(0.1f);
+	}
+
+	public static void Type(string text)
+	{
+		GUI.Type(text);
+		Seconds(0.04f);
+	}
+
+	/// <summary>Runs frames in real time, so that other copies keep pace, until the condition holds.</summary>
+	public static void Until(Func<bool> condition, string what, float seconds = 15)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!condition()) {
+			Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting until " + what + ":\n" + string.Join("\n", Gui));
+			Engine.Step();
+			System.Threading.Thread.Sleep(20);
+		}
+	}
+
 	public static void Key(string name)
 	{
 		Input.Press(name);

@@ -94,7 +94,7 @@ namespace UnityEngine
 				object result = m.Invoke(b, m.GetParameters().Length == 0 ? null : args);
 				if (result is IEnumerator) b.StartCoroutine((IEnumerator)result);
 			} catch (TargetInvocationException e) {
-				Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + " (" + b.GetType().Name + "." + name + ")\n" + e.InnerException.StackTrace);
+				Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + " (" + b.GetType().Name + "." + name + ")");
 			}
 			return true;
 		}
