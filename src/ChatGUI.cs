@@ -6,8 +6,6 @@ using System.Collections.Generic;
 /// name and colour, as set by SetPrefs. It hides once the race starts.
 /// </summary>
 public class ChatGUI : MonoBehaviour {
-	public int shownMessages = 8;
-
 	private HelperClasses.ChatInfo prefs = new HelperClasses.ChatInfo { name = "", colour = Color.white };
 	private List<HelperClasses.ChatInfo> senders = new List<HelperClasses.ChatInfo>();
 	private List<string> messages = new List<string>();
@@ -39,8 +37,8 @@ public class ChatGUI : MonoBehaviour {
 		Rect box = new Rect(20, Screen.height - 230, 300, 210);
 		GUI.Box(box, "");
 
-		// Only the newest messages fit in the box.
-		int first = Mathf.Max(0, messages.Count - shownMessages);
+		// Only the newest eight messages fit in the box.
+		int first = Mathf.Max(0, messages.Count - 8);
 		for (int i = first; i < messages.Count; i++) {
 			GUI.color = senders[i].colour;
 			GUI.Label(new Rect(box.x + 10, box.y + 10 + (i - first) * 20, 280, 20), senders[i].name + ": " + messages[i]);

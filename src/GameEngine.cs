@@ -36,10 +36,8 @@ public class GameEngine : MonoBehaviour {
 			countdown -= Time.deltaTime;
 			if (countdown <= 0 && !timingRace) {
 				// Only the host frees the racers, but every copy runs its own race clock.
-				if (Network.isServer) {
-					for (int i = 0; i < players.Length; i++) {
-							players[i].UnFreezeDude();
-					}
+				for (int i = 0; Network.isServer && i < players.Length; i++) {
+						players[i].UnFreezeDude();
 				}
 				timingRace = true;
 			}
