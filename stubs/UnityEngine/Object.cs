@@ -26,8 +26,6 @@ namespace UnityEngine
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-		public static Object Instantiate(Object original) { GameObject g = RootOf(original); return Instantiate(original, g.transform.position, g.transform.rotation); }
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -252,7 +250,6 @@ namespace UnityEngine
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
 
 		// Setting the parent keeps the world pose, as Unity does.
 		public Transform parent
@@ -282,10 +279,7 @@ namespace UnityEngine
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * p; }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformPoint(Vector3 p) { return Quaternion.Inverse(rotation) * (p - position); }
 		public void Rotate(float xAngle, float yAngle, float zAngle) { localRot = localRot * Quaternion.Euler(xAngle, yAngle, zAngle); }
-		public void LookAt(Vector3 target, Vector3 worldUp) { rotation = Quaternion.LookRotation(target - position, worldUp); }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 	}
 

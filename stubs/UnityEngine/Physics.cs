@@ -13,7 +13,7 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public float mass = 1, drag;
-		public bool useGravity = true, isKinematic;
+		public bool useGravity = true;
 		internal Vector3 acceleration, velocityChange;
 
 		public void AddForce(Vector3 force, ForceMode mode)
@@ -23,7 +23,6 @@ namespace UnityEngine
 			else if (mode == ForceMode.Impulse) velocityChange += force / mass;
 			else velocityChange += force;
 		}
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 
 		internal override string State() { return "(velocity " + velocity + ")"; }
 	}
@@ -74,7 +73,6 @@ namespace UnityEngine
 			float dt = Time.fixedDeltaTime;
 			var boxes = Engine.objects.SelectMany(g => g.components.OfType<BoxCollider>()).Where(b => Live(b) && b.enabled).ToList();
 			foreach (Rigidbody body in Engine.objects.SelectMany(g => g.components.OfType<Rigidbody>()).Where(Live).ToList()) {
-				if (body.isKinematic) { body.acceleration = body.velocityChange = Vector3.zero; continue; }
 				Vector3 a = body.acceleration + (body.useGravity ? gravity : Vector3.zero);
 				body.velocity += a * dt + body.velocityChange;
 				body.velocity *= Math.Max(0, 1 - body.drag * dt);
