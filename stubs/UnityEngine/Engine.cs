@@ -147,7 +147,7 @@ namespace UnityEngine
 		{
 			Time.time = frameCount * Time.fixedDeltaTime;
 			frameCount++;
-			if (pendingLevel < 0) Network.Poll();
+			Network.Poll();
 			RunStarts();
 			foreach (MonoBehaviour b in Live()) Invoke(b, "FixedUpdate");
 			Physics.Step();

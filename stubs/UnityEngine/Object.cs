@@ -226,7 +226,7 @@ namespace UnityEngine
 
 	public sealed class WaitForFixedUpdate { }
 
-	public sealed class Transform : Component, IEnumerable
+	public sealed class Transform : Component
 	{
 		Vector3 localPos = Vector3.zero;
 		Quaternion localRot = Quaternion.identity;
@@ -280,7 +280,6 @@ namespace UnityEngine
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * p; }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public void Rotate(float xAngle, float yAngle, float zAngle) { localRot = localRot * Quaternion.Euler(xAngle, yAngle, zAngle); }
-		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
