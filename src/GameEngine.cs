@@ -79,7 +79,8 @@ public class GameEngine : MonoBehaviour {
 		//Remove on the server
 			
 		//Make a new list of players
-		if(Network.isServer) {
+		//Only a connection that registered a player has an entry to remove
+		if(Network.isServer && System.Array.Exists(players, p => p.networkView.owner == leavingPlayer)) {
 			PlayerScript[] newPlayers = new PlayerScript[players.Length-1];
 			
 			//Tell all clients to make a new list with the appropriate number of entries
@@ -101,11 +102,11 @@ public class GameEngine : MonoBehaviour {
 				}
 			}
 			
+			//Actually replace the player list here, before the local refresh below reads it
+			players = newPlayers;
+			
 			//Make all clients update their information
 			networkView.RPC("UpdateAllPlayers", RPCMode.All);
-			
-			//Actually replace the player list here
-			players = newPlayers;
 		}
 	}
 	
@@ -138,11 +139,11 @@ public class GameEngine : MonoBehaviour {
 			networkView.RPC("SetPlayerAtIndex", RPCMode.Others, newPlayers[i].networkView.viewID, i);
 		}
 		
+		//Actually replace the player list here, before the local refresh below reads it
+		players = newPlayers;
+		
 		//Make all clients update their information
 		networkView.RPC("UpdateAllPlayers", RPCMode.All);
-		
-		//Actually replace the player list here
-		players = newPlayers;
 	}
 	
 	//Method run everywhere to refresh each player's information
@@ -352,7 +353,7 @@ public class GameEngine : MonoBehaviour {
 			Rect r = new Rect(20, 20, 100, 20);
 			GUI.Label(r, "Finished Players:");
 			
-			for(int i = 0, j = 2; i < finishTimes.Length; i ++) {
+			for(int i = 0, j = 2; i < finishTimes.Length && i < players.Length; i ++) {
 				if (finishTimes[i] != 0) {
 					GUI.contentColor = players[i].playerColour;
 					Rect r2 = new Rect(20, 30 * j, 100, 20);

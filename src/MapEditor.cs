@@ -236,6 +236,8 @@ public class MapEditor : MonoBehaviour
 				endDef.SetPosition(joinPoint);
 				
 				pathingBeacons = new GameObject("Beacons");
+				// The drones go with the level they fly over.
+				pathingBeacons.transform.parent = entireLevel.transform;
 	}
 		
 	private void  SetLevelFromString (string levelString)

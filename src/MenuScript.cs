@@ -18,7 +18,7 @@ public class MenuScript : MonoBehaviour {
 	};
 
 	private string PlayerName = "";
-	private Color chatColour;
+	private Color chatColour = Color.white;
 
 
 	public GameEngine engine;

@@ -30,6 +30,7 @@ public class PathingDrone : MonoBehaviour {
 		markersTravelled = 2;
 
 		thisDistance = Vector3.Distance (previousLoc, nextLoc);
+		rotToNext = Quaternion.LookRotation (nextLoc - previousLoc, Vector3.up);
 
 		flying = true;
 	}
@@ -43,15 +44,17 @@ public class PathingDrone : MonoBehaviour {
 			transform.rotation = Quaternion.Slerp(transform.rotation, rotToNext, Time.deltaTime * 2.0f);
 
 			if(distanceTravelled >= 1){
+				if(markersTravelled >= markersToTravel.Length){
+					Destroy (gameObject);
+					return;
+				}
 				previousLoc = nextLoc;
 				nextLoc = markersToTravel[markersTravelled].transform.position;
+				rotToNext = Quaternion.LookRotation (nextLoc - previousLoc, Vector3.up);
 				thisDistance = Vector3.Distance (previousLoc, nextLoc);
 				// The overshoot past 1 is carried into the next leg rather than lost.
 				distanceTravelled--;
 				markersTravelled++;
-				if(markersTravelled >= markersToTravel.Length){
-					Destroy (gameObject);
-				}
 			}
 
 		}

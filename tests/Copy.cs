@@ -27,15 +27,16 @@ sealed class Copy : IDisposable
 		process.StandardInput.Flush();
 	}
 
-	/// <summary>Sends "gui" or "objects" and gives the lines it printed, while this copy runs on.</summary>
+	/// <summary>Sends "gui" or "objects" and gives the lines printed under its heading, while this copy runs on.</summary>
 	public List<string> Ask(string command)
 	{
 		int from;
+		string header = command == "gui" ? "GUI:" : "Objects:";
 		lock (output) from = output.Count;
 		Send(command);
-		Play.Until(() => { lock (output) return output.Skip(from).Any(l => !l.StartsWith("  ")); }, command + " answers");
+		Play.Until(() => { lock (output) return output.Skip(from).Contains(header); }, command + " answers");
 		Play.Seconds(0.2f);
-		lock (output) return output.Skip(from).SkipWhile(l => l.StartsWith("  ")).Skip(1).TakeWhile(l => l.StartsWith("  ")).Select(l => l.Trim()).ToList();
+		lock (output) return output.Skip(from).SkipWhile(l => l != header).Skip(1).TakeWhile(l => l.StartsWith("  ")).Select(l => l.Trim()).ToList();
 	}
 
 	/// <summary>Asks again and again, while this copy runs on, until a line that it prints starts so.</summary>

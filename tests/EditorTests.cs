@@ -107,9 +107,17 @@ public class EditorTests
 		Play.Seconds(0.1f);
 		Play.Key("d");
 		GameObject drone = GameObject.Find("Pathing Drone(Clone)");
-		Assert.Equal(13, DroneMarkers(drone).Length);
-		Play.Seconds(5);
+		GameObject[] markers = DroneMarkers(drone);
+		Assert.Equal(13, markers.Length);
+		Play.Seconds(2);
+		Assert.True(drone.transform.forward.z < -0.8f, "the drone does not face the way it flies");
+		Vector3 last = drone.transform.position;
+		for (int i = 0; i < 250 && drone != null; i++) {
+			last = drone.transform.position;
+			Engine.Step();
+		}
 		Assert.True(drone == null, "the drone does not remove itself at the last marker");
+		Assert.True(Vector3.Distance(last, markers.Last().transform.position) < 1.1f, "the drone does not fly the last leg");
 	}
 
 	static GameObject[] Drones()

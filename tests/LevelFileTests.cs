@@ -34,6 +34,7 @@ public class LevelFileTests
 		Assert.True(File.Exists("Test Run.lvl"));
 
 		LevelSet loaded = LevelLoader.LoadLevelSet();
+		new FileStream(LevelLoader.filename, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
 		Assert.Single(loaded.levels);
 		AssertSame(Sample(), loaded.GetLevel(0));
 	}

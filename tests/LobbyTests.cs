@@ -28,6 +28,8 @@ public class LobbyTests : IDisposable
 		Host();
 		Assert.True(Network.isServer);
 		Assert.Equal(1, Listed);
+		// Adding the host refreshes its own entry, which saves its settings.
+		Assert.Equal(1, PlayerPrefs.GetFloat("ChatColourR"));
 		Play.Find("Button", "BEGIN");
 		Rect slider = Play.Find("Slider", "");
 		Play.Click(slider.x + slider.width * 9.5f / 31, slider.y + 5);
@@ -92,6 +94,7 @@ public class LobbyTests : IDisposable
 		Play.Until(() => Listed == 1, "the joined copy leaves");
 		other = Copy.Joining("joined.txt");
 		Play.Until(() => Play.Gui.Any(l => l.StartsWith("Label \"Zed\"") && l.Contains("RGBA(0.29, 1, 1, 1)")), "the saved name and colour come back");
+		Play.Until(() => other.Ask("gui").Any(l => l.StartsWith("Label \"Zed\"") && l.EndsWith("RGBA(0.29, 1, 1, 1)")), "the joined copy shows its own saved colour");
 	}
 
 	[Fact]
@@ -100,6 +103,11 @@ public class LobbyTests : IDisposable
 		Host();
 		other = Copy.Joining("joined.txt");
 		Play.Until(() => Listed == 2, "the joined copy is listed");
+		// A connection that drops before it registers a player leaves every list as it is.
+		new System.Net.Sockets.TcpClient("127.0.0.1", 25000).Close();
+		Play.Until(() => Play.log.Contains("Clean up after player 2"), "the dropped connection is cleaned up");
+		other.Send("wait 0.3");
+		Assert.Equal(2, other.Ask("gui").Count(l => l.StartsWith("Toggle \"\"")));
 		other.Send("quit");
 		Play.Until(() => Listed == 1, "the quitting copy is dropped");
 		Assert.Single(GameObject.FindGameObjectsWithTag("Untagged"), g => g.name == "Player(Clone)");

@@ -36,18 +36,19 @@ namespace LevelIO
 			LevelSet loadedLevels;
 			
 			var levelSetXML = new XmlSerializer(typeof(LevelSet));
-			var levelSet = new FileStream(filename, FileMode.Open);
-			loadedLevels = levelSetXML.Deserialize(levelSet) as LevelSet;
+			using (var levelSet = new FileStream(filename, FileMode.Open)) {
+				loadedLevels = levelSetXML.Deserialize(levelSet) as LevelSet;
+			}
 			
 			List<string> fileNames = loadedLevels.levelFileNames;
 			List<Level> levels = new List<Level>();
 			foreach(string levelFile in fileNames) {
 				Level loadedLevel;
 			
-				var levelStream = new FileStream(levelFile, FileMode.Open);
-				XmlSerializer levelSerializer = new XmlSerializer(typeof(Level));
-				loadedLevel = levelSerializer.Deserialize(levelStream) as Level;
-				levelStream.Close();
+				using (var levelStream = new FileStream(levelFile, FileMode.Open)) {
+					XmlSerializer levelSerializer = new XmlSerializer(typeof(Level));
+					loadedLevel = levelSerializer.Deserialize(levelStream) as Level;
+				}
 				
 				levels.Add(loadedLevel);
 			}

@@ -148,8 +148,8 @@ namespace UnityEngine
 		static void Listen(Peer p)
 		{
 			new Thread(() => {
-				var reader = new BinaryReader(p.client.GetStream());
 				try {
+					var reader = new BinaryReader(p.client.GetStream());
 					while (true) {
 						byte[] m = reader.ReadBytes(reader.ReadInt32());
 						inbox.Enqueue(() => Receive(p, m));
