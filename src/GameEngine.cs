@@ -232,7 +232,7 @@ public class GameEngine : MonoBehaviour {
 					RequestGameStart();
 				}
 				Rect r = new Rect(50, Screen.height/4, 150, 30);
-				Network.maxConnections = (int)(GUI.HorizontalSlider(r, (float)Network.maxConnections, 1.0f, 32.0f));
+				Network.maxConnections = (int)(GUI.HorizontalSlider(r, Network.maxConnections, 1.0f, 32.0f));
 				Rect r2 = new Rect(20, Screen.height/4, 30, 20);
 				GUI.Label(r2, Network.maxConnections.ToString());
 
@@ -413,7 +413,7 @@ public class GameEngine : MonoBehaviour {
 	void OnPlayerConnected(NetworkPlayer player) {
 		Debug.Log("Player connected from " + player.ipAddress + ":" + player.port);
 		//Send the new player the level!
-		networkView.RPC("NetSetLevel", player, editorControl.GetComponent<MapEditor>().GetCurrentLevelString());
+		networkView.RPC("NetSetLevel", player, editorControl.GetCurrentLevelString());
 	}
 
 	[RPC]

@@ -213,8 +213,7 @@ public class PlayerScript : MonoBehaviour {
 
 				GUI.EndGroup();
 
-				Color resetColor = new Color(1,1,1,1);
-				GUI.color = resetColor;
+				GUI.color = Color.white;
 
 
 				if (!Network.isServer) {

@@ -82,9 +82,7 @@ namespace LevelIO
 			
 			levelSerializer.Serialize(levelStream, currentLevel);
 			
-			string context = Convert.ToBase64String(levelStream.ToArray());
-
-			return context;
+			return Convert.ToBase64String(levelStream.ToArray());
 		}
 	}
 	
