@@ -544,12 +544,12 @@ public class MapEditor : MonoBehaviour
 		
 		
 
-		GameObject drone0 = ((GameObject)Instantiate (pathingDrone, Vector3.zero, 
+		GameObject drone = ((GameObject)Instantiate (pathingDrone, Vector3.zero, 
 							Quaternion .identity));
 		
-		drone0.SendMessage ("Initialise", allMarkersAsArray);
+		drone.SendMessage ("Initialise", allMarkersAsArray);
 		
-		drone0.transform.parent = pathingBeacons.transform;
+		drone.transform.parent = pathingBeacons.transform;
 	}
 
 	

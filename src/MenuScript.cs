@@ -46,13 +46,13 @@ public class MenuScript : MonoBehaviour {
 		currentPreviewOutlineRect = new Rect(targetPreviewViewportRect.x * Screen.width, (1 - targetPreviewViewportRect.y - targetPreviewViewportRect.height) * Screen.height,
 			targetPreviewViewportRect.width * Screen.width, targetPreviewViewportRect.height * Screen.height);
 		
-		string temp = PlayerPrefs.GetString ("Player Name");
+		string savedName = PlayerPrefs.GetString ("Player Name");
 		chatColour.r = PlayerPrefs.GetFloat ("ChatColourR");
 		chatColour.g = PlayerPrefs.GetFloat ("ChatColourG");
 		chatColour.b = PlayerPrefs.GetFloat ("ChatColourB");
 		// An unsaved name reads back as an empty string, so the name stays unset rather than being
 		// overwritten with blank.
-		if(temp != ""){PlayerName = temp;}
+		if(savedName != ""){PlayerName = savedName;}
 		// Missing colour keys read back as 0, so pure black is treated as never saved and replaced
 		// with white; a saved black colour also becomes white.
 		if(chatColour.r == 0 && chatColour.g == 0 && chatColour.b == 0){chatColour = Color.white;}
@@ -84,10 +84,10 @@ public class MenuScript : MonoBehaviour {
 	void OnServerInitialized() {
 		Debug.Log ("Starting a Server");
 		serverUp = true;
-		GameObject Player = (GameObject)Network.Instantiate(player, Vector3.zero, Quaternion.identity, 0);
-		Player.GetComponent<PlayerScript>().SetEngine(engine);
-		Player.GetComponent<PlayerScript>().SetInfo(PlayerName,chatColour);
-		engine.AddPlayer(Player);
+		GameObject newPlayer = (GameObject)Network.Instantiate(player, Vector3.zero, Quaternion.identity, 0);
+		newPlayer.GetComponent<PlayerScript>().SetEngine(engine);
+		newPlayer.GetComponent<PlayerScript>().SetInfo(PlayerName,chatColour);
+		engine.AddPlayer(newPlayer);
 	}
 	
 	void OnPlayerDisconnected(NetworkPlayer player) {
@@ -100,10 +100,10 @@ public class MenuScript : MonoBehaviour {
 	void OnConnectedToServer() {
 		Debug.Log ("Connected to server");
 		connected = true;
-		GameObject Player = (GameObject)Network.Instantiate(player, Vector3.zero, Quaternion.identity, 0);
-		Player.GetComponent<PlayerScript>().SetEngine(engine);
-		Player.GetComponent<PlayerScript>().SetInfo(PlayerName,chatColour);
-		engine.AddPlayer(Player);
+		GameObject newPlayer = (GameObject)Network.Instantiate(player, Vector3.zero, Quaternion.identity, 0);
+		newPlayer.GetComponent<PlayerScript>().SetEngine(engine);
+		newPlayer.GetComponent<PlayerScript>().SetInfo(PlayerName,chatColour);
+		engine.AddPlayer(newPlayer);
 	}
 	
 	/// <summary>
